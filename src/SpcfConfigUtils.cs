@@ -120,9 +120,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config
 			Match match = Regex.Match(result.ToString(), DollarSignPattern);
 			if (match.Success)
 			{
-				// The pattern \$ matches one dollar sign and is replaced with the text \$, so each
-				// '$' becomes "\$".
-				result.ReplaceAll(DollarSignPattern, DollarSignPattern);
+				// The pattern \$ matches one dollar sign and the replacement \\\$ gives the text \$,
+				// so each '$' becomes "\$".
+				result.ReplaceAll(DollarSignPattern, "\\\\" + DollarSignPattern);
 			}
 			return result.ToString();
 		}
