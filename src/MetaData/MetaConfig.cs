@@ -71,12 +71,12 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.MetaData
 			for (int i = 0; i < this.modules.Count; i++)
 			{
 				Module module = (Module) this.modules[i];
+				module.Validate();
 				if (idMap.Contains(module.Id))
 				{
 					throw new Intuit.Spc.Foundations.Primary.Config.SpcfMetaConfigEntryInvalidException("Duplicate module id found in meta configuration: " + module.Id);
 				}
 				
-				module.Validate();
 				idMap.Add(module.Id, "");
 			}
 		}
