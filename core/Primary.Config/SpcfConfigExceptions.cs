@@ -49,17 +49,10 @@ namespace Intuit.Spc.Foundations.Primary.Config
 	/// </summary>
 	public class SpcfMetaConfigEntryMissingException : SpcfConfigModuleException
 	{
-		private readonly string mEntryName;
-
+		/// <param name="entryName">the name of the missing entry</param>
+		/// <param name="message">the message, which names what is missing</param>
 		public SpcfMetaConfigEntryMissingException(string entryName, string message) : base(message)
 		{
-			mEntryName = entryName;
-		}
-
-		/// <summary>The name of the missing entry.</summary>
-		public string EntryName
-		{
-			get { return mEntryName; }
 		}
 	}
 
@@ -78,9 +71,6 @@ namespace Intuit.Spc.Foundations.Primary.Config
 	/// </summary>
 	public class SpcfConfigInvalidException : SpcfConfigModuleException
 	{
-		private readonly string mKey;
-		private readonly string mValue;
-
 		public SpcfConfigInvalidException(string message) : base(message)
 		{
 		}
@@ -89,22 +79,11 @@ namespace Intuit.Spc.Foundations.Primary.Config
 		{
 		}
 
+		/// <param name="key">the key of the invalid entry</param>
+		/// <param name="value">the value of the invalid entry</param>
+		/// <param name="message">the message</param>
 		public SpcfConfigInvalidException(string key, string value, string message) : base(message)
 		{
-			mKey = key;
-			mValue = value;
-		}
-
-		/// <summary>The key of the invalid entry, where known.</summary>
-		public string Key
-		{
-			get { return mKey; }
-		}
-
-		/// <summary>The value of the invalid entry, where known.</summary>
-		public string Value
-		{
-			get { return mValue; }
 		}
 	}
 
