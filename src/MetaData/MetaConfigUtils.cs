@@ -64,8 +64,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.MetaData {
     internal static void serializer_UnknownAttribute(object sender, XmlAttributeEventArgs e)
     {
       string parentNodeName = "";
-      if (e.Attr.ParentNode != null) {
-        parentNodeName = e.Attr.Name;
+      if (e.Attr.OwnerElement != null) {
+        parentNodeName = e.Attr.OwnerElement.Name;
       }
 
       StringBuilder buf = new StringBuilder("Unrecognized attribute found: '");

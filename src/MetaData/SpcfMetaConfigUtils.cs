@@ -80,9 +80,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.MetaData
 		internal static void serializer_UnknownAttribute(object sender, XmlAttributeEventArgs e)
 		{
 			string parentName = "";
-			if (e.Attr.ParentNode != null)
+			if (e.Attr.OwnerElement != null)
 			{
-				parentName = e.Attr.Name;
+				parentName = e.Attr.OwnerElement.Name;
 			}
 			StringBuilder buf = new StringBuilder("Unrecognized attribute found: '");
 			buf.Append(e.Attr.Name);

@@ -28,9 +28,8 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.StringResource
 		}
 
 		/// <summary>
-		/// Instances are cached by the plain concatenation of resource name and assembly, so pairs
-		/// such as "ab"+"c" and "a"+"bc" share one entry. The Hashtable is not locked, so
-		/// concurrent first calls can race on Add and throw.
+		/// Instances are cached by resource name and assembly joined by a NUL character, which
+		/// neither name holds. The Hashtable is locked during lookup and insert.
 		/// </summary>
 		internal static SpcfNameValueStringResourceConfigImpl GetInstance(string resourceName, string resourceAssembly)
 		{
@@ -38,17 +37,21 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.StringResource
 			SpcfParamValidator.CheckIsNotNullOrEmptyString(resourceAssembly, "resourceAssembly");
 
 			SpcfStringBuilder buf = SpcfFactory.Instance.CreateStringBuilder(resourceName);
+			buf.Append("\0");
 			buf.Append(resourceAssembly);
 
-			SpcfNameValueStringResourceConfigImpl result = 
-				Instances[buf.ToString()] as SpcfNameValueStringResourceConfigImpl;
-			if (result == null)
+			lock (Instances)
 			{
-				result = new SpcfNameValueStringResourceConfigImpl(resourceName, resourceAssembly);
-				Instances.Add(buf.ToString(), result);
-			}
+				SpcfNameValueStringResourceConfigImpl result = 
+					Instances[buf.ToString()] as SpcfNameValueStringResourceConfigImpl;
+				if (result == null)
+				{
+					result = new SpcfNameValueStringResourceConfigImpl(resourceName, resourceAssembly);
+					Instances.Add(buf.ToString(), result);
+				}
 
-			return result;
+				return result;
+			}
 		}
 		
 		/// <summary>

@@ -42,7 +42,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 		private readonly string ConfigurationFile;
 		/// <summary>
 		/// Instances are cached per file name, or per resource name plus assembly name, for the
-		/// life of the process. This Hashtable is not locked during lookup and insert.
+		/// life of the process. This Hashtable is locked during lookup and insert.
 		/// </summary>
 		private static readonly System.Collections.Hashtable Instances = new System.Collections.Hashtable();
 		private static readonly char[] XPathChars = new char[]{'/', '*', '[', ']', '@', '='};
@@ -66,13 +66,16 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 		internal static Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl GetInstance(string fileName)
 		{
 			Intuit.Spc.Foundations.Portability.SpcfParamValidator.CheckIsNotNullOrEmptyString(fileName, "fileName");
-			Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl result = SpcfNameValueXmlConfigImpl.Instances[fileName] as Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl;
-			if (result == null)
+			lock (SpcfNameValueXmlConfigImpl.Instances)
 			{
-				result = new Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl(fileName);
-				SpcfNameValueXmlConfigImpl.Instances.Add(fileName, result);
+				Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl result = SpcfNameValueXmlConfigImpl.Instances[fileName] as Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl;
+				if (result == null)
+				{
+					result = new Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl(fileName);
+					SpcfNameValueXmlConfigImpl.Instances.Add(fileName, result);
+				}
+				return result;
 			}
-			return result;
 		}
 		
 		/// <summary>
@@ -89,17 +92,20 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 		{
 			Intuit.Spc.Foundations.Portability.SpcfParamValidator.CheckIsNotNullOrEmptyString(resourceFileName, "resourceFileName");
 			Intuit.Spc.Foundations.Portability.SpcfParamValidator.CheckIsNotNullOrEmptyString(embeddedAssembly, "embeddedAssembly");
-			// The cache key joins the two names without a separator, so different pairs that join
-			// to the same string share one instance.
-			Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl result = SpcfNameValueXmlConfigImpl.Instances[resourceFileName + embeddedAssembly] as Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl;
-			if (result == null)
+			// The cache key joins the two names by a NUL character, which no resource, assembly or
+			// file name holds, so each pair has an instance of its own.
+			lock (SpcfNameValueXmlConfigImpl.Instances)
 			{
-				// For embedded use, ConfigurationFile holds the manifest resource name rather than
-				// a disk path.
-				result = new Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl(resourceFileName);
-				SpcfNameValueXmlConfigImpl.Instances.Add(resourceFileName + embeddedAssembly, result);
+				Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl result = SpcfNameValueXmlConfigImpl.Instances[resourceFileName + "\0" + embeddedAssembly] as Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl;
+				if (result == null)
+				{
+					// For embedded use, ConfigurationFile holds the manifest resource name rather than
+					// a disk path.
+					result = new Intuit.Spc.Foundations.PrimarySpecific.Config.Xml.SpcfNameValueXmlConfigImpl(resourceFileName);
+					SpcfNameValueXmlConfigImpl.Instances.Add(resourceFileName + "\0" + embeddedAssembly, result);
+				}
+				return result;
 			}
-			return result;
 		}
 		
 		/// <summary>
@@ -252,7 +258,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 			try
 			{
 				configXml = SpcfNameValueXmlConfigImpl.ConvertConfigurationToXmlString(config);
-				// Setting InnerXml reparses the text. Malformed raw values are caught below and
+				// Setting InnerXml reparses the text. Entries that do not parse are caught below and
 				// reported as an invalid configuration.
 				configRoot.InnerXml = configXml;
 			}
@@ -279,9 +285,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 				string value = config.GetString(key).Trim();
 				xmlWriter.WriteStartElement("entry");
 				xmlWriter.WriteAttributeString("key", key);
-				// A value starting with '<' is written unescaped as markup. Any other value is
-				// escaped as text.
-				if (value.StartsWith("<")) //then containing Xml
+				// A value starting with '<' that reads back unchanged as markup is written unescaped.
+				// Any other value is escaped as text.
+				if (value.StartsWith("<") && SpcfNameValueXmlConfigImpl.IsXmlMarkup(value)) //then containing Xml
 				{
 					xmlWriter.WriteRaw(value); // should not be used if the Xml contained in the value is unknown
 				}
@@ -293,6 +299,23 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 			}
 			xmlWriter.Close();
 			return stringWriter.ToString();
+		}
+		
+		/// <summary>
+		/// Whether value parses as XML markup that gives back the same text, as a load would.
+		/// </summary>
+		private static bool IsXmlMarkup(string value)
+		{
+			XmlDocumentFragment fragment = new XmlDocument().CreateDocumentFragment();
+			try
+			{
+				fragment.InnerXml = value;
+			}
+			catch (XmlException)
+			{
+				return false;
+			}
+			return fragment.InnerXml == value;
 		}
 		
 		/// <summary>
