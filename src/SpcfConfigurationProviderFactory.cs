@@ -90,17 +90,17 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config
 				else
 				{
 					// backwards compatibility
-					Intuit.Spc.Foundations.Portability.Collections.SpcfMap<object, object> iNIT_PARAM = new Intuit.Spc.Foundations.PortabilitySpecific.Collections.SpcfHashMapImpl<object, object>(((SpcfMapIterable<string, object>) properties).Size + 1);
+					Intuit.Spc.Foundations.Portability.Collections.SpcfMap<object, object> initParams = new Intuit.Spc.Foundations.PortabilitySpecific.Collections.SpcfHashMapImpl<object, object>(((SpcfMapIterable<string, object>) properties).Size + 1);
 					ISpcfIterator<SpcfPair<string, object>> iter = ((SpcfMapIterable<string, object>) properties).Iterator;
 					while (iter.HasNext())
 					{
 						SpcfPair<string, object> item = iter.Next();
-						iNIT_PARAM.Add(item.KeyItem, item.ValueItem);
+						initParams.Add(item.KeyItem, item.ValueItem);
 					}
-					System.Reflection.MethodInfo iNIT_METHOD = impl.GetType().GetMethod("Init", new Type[]{typeof (SpcfMap<object, object>)});
-					// If the object-keyed Init is absent too, iNIT_METHOD is null. The resulting
+					System.Reflection.MethodInfo initMethod = impl.GetType().GetMethod("Init", new Type[]{typeof (SpcfMap<object, object>)});
+					// If the object-keyed Init is absent too, initMethod is null. The resulting
 					// exception is wrapped by the general catch below.
-					iNIT_METHOD.Invoke(impl, new object[]{iNIT_PARAM});
+					initMethod.Invoke(impl, new object[]{initParams});
 				}
 			}
 			catch (Intuit.Spc.Foundations.Primary.Config.SpcfConfigProviderException e)
