@@ -167,11 +167,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 		{
 			Intuit.Spc.Foundations.Primary.Config.ISpcfConfiguration result = null;
 			string sXml = null;
-			Assembly executeAssembly = SpcfClassImpl.GetAssembly(embeddedAssembly);
+			Assembly resourceAssembly = SpcfClassImpl.GetAssembly(embeddedAssembly);
 			
 			// GetManifestResourceStream returns null for an unknown name, which is reported here
 			// as a meta-config error.
-			using (System.IO.Stream resourceAsStream = executeAssembly.GetManifestResourceStream(this.ConfigurationFile))
+			using (System.IO.Stream resourceAsStream = resourceAssembly.GetManifestResourceStream(this.ConfigurationFile))
 			{
 				if (resourceAsStream == null)
 				{
@@ -338,14 +338,14 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 			return props;
 		}
 		
-		internal static void ProcessConfigEntry(Intuit.Spc.Foundations.Primary.Config.ISpcfConfiguration config, XmlElement entry, string parentNodName, string configFileName, Intuit.Spc.Foundations.Primary.Config.ISpcfImmutableConfiguration constants)
+		internal static void ProcessConfigEntry(Intuit.Spc.Foundations.Primary.Config.ISpcfConfiguration config, XmlElement entry, string parentNodeName, string configFileName, Intuit.Spc.Foundations.Primary.Config.ISpcfImmutableConfiguration constants)
 		{
 			if (!entry.Name.Equals("entry"))
 			{
 				System.Text.StringBuilder errorString = new System.Text.StringBuilder("Invalid configuration entry: unrecognized node <");
 				errorString.Append(entry.Name);
 				errorString.Append("> under <");
-				errorString.Append(parentNodName);
+				errorString.Append(parentNodeName);
 				errorString.Append("> in configuration file '");
 				errorString.Append(configFileName);
 				errorString.Append("'");
@@ -356,7 +356,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 			if (SpcfConfigUtils.IsStringBlank(key))
 			{
 				System.Text.StringBuilder errorString = new System.Text.StringBuilder("Invalid configuration entry: missing required 'key' attribute in one of the <entry> nodes under <");
-				errorString.Append(parentNodName);
+				errorString.Append(parentNodeName);
 				errorString.Append("> in configuration file '");
 				errorString.Append(configFileName);
 				errorString.Append("'");
@@ -378,15 +378,15 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 			//expand the constant on the name and value
 			if (constants != null)
 			{
-				string expendedName = SpcfConfigUtils.ExpandConstant(constants, key);
+				string expandedName = SpcfConfigUtils.ExpandConstant(constants, key);
 				string expandedValue = SpcfConfigUtils.ExpandConstant(constants, value);
 				// The key is checked before expansion and the expanded result is stored. An
 				// unknown constant in either the key or the value fails the whole load.
-				if (expendedName == null || expandedValue == null)
+				if (expandedName == null || expandedValue == null)
 				{
 					throw new Intuit.Spc.Foundations.Primary.Config.SpcfConfigInvalidException(key, value, "The configuration key or value contains an invalid constant reference.");
 				}
-				key = expendedName;
+				key = expandedName;
 				value = expandedValue;
 			}
 			
