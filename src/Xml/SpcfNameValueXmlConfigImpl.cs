@@ -177,18 +177,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 				{
 					throw new Intuit.Spc.Foundations.Primary.Config.SpcfMetaConfigEntryInvalidException("Unable to load configuration from the resource file \"" + this.ConfigurationFile + "\" in the assembly \"" + embeddedAssembly + "\".");
 				}
-				System.IO.StreamReader streamReader = new System.IO.StreamReader(resourceAsStream);
-				
-				try
+				using (System.IO.StreamReader streamReader = new System.IO.StreamReader(resourceAsStream))
 				{
 					sXml = streamReader.ReadToEnd();
-				}
-				finally
-				{
-					if (streamReader != null)
-					{
-						((System.IDisposable) streamReader).Dispose();
-					}
 				}
 			}
 			
@@ -219,12 +210,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 		{
 			XmlDocument xmlDoc = null;
 			XmlElement configRoot = null;
-			string tempLock;
 			// Locks on the path string instance. Only callers holding that same string object are
 			// excluded from each other, which is why cached instances share one per name.
-			System.Threading.Monitor.Enter(tempLock = ConfigurationFile);
-			
-			try
+			lock (ConfigurationFile)
 			{
 				// if (the genericConfigurationFile does not exist and optional is true),
 				// we create it in memory here and will save it later toward the end of this method.
@@ -245,10 +233,6 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 				// config are dropped.
 				ConvertConfigurationToXmlNodes(configRoot, config);
 				StoreXmlDocumentToFile(xmlDoc);
-			}
-			finally
-			{
-				System.Threading.Monitor.Exit(tempLock);
 			}
 		}
 		
@@ -459,15 +443,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 				// SPCF-0.3.0.0b, remove whitespace will cause the generic collection
 				// Xml to mis read the value from the Xml.
 				doc.PreserveWhitespace = false;
-				string tempLock;
-				System.Threading.Monitor.Enter(tempLock = ConfigurationFile);
-				try
+				lock (ConfigurationFile)
 				{
 					doc.Load(ConfigurationFile);
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(tempLock);
 				}
 			}
 			catch (XmlException e)
@@ -490,17 +468,11 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.Xml
 				// SPCF-0.3.0.0b, remove whitespace will cause the generic collection
 				// Xml to mis read the value from the Xml.
 				doc.PreserveWhitespace = false;
-				string tempLock;
 				// Locking on the XML string itself serialises only with callers that hold the same
 				// string instance.
-				System.Threading.Monitor.Enter(tempLock = configString);
-				try
+				lock (configString)
 				{
 					doc.LoadXml(configString);
-				}
-				finally
-				{
-					System.Threading.Monitor.Exit(tempLock);
 				}
 			}
 			catch (XmlException e)
