@@ -128,7 +128,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config
                 System.Collections.IList constants = mMetaConfig.Constants;
                 if (constants == null || constants.Count == 0)
                 {
-                    return (ISpcfImmutableConfiguration) SpcfImmutableConfiguration.Empty;
+                    return SpcfImmutableConfiguration.Empty;
                 }
                 int propCount = 0;
                 SpcfAggregateConfiguration properties = new SpcfAggregateConfiguration();
@@ -152,9 +152,9 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config
                 // aggregate.
                 if (propCount == 0)
                 {
-                    return (ISpcfImmutableConfiguration)SpcfImmutableConfiguration.Empty;
+                    return SpcfImmutableConfiguration.Empty;
                 }
-                return (ISpcfImmutableConfiguration)properties.ToImmutable(); 
+                return properties.ToImmutable();
             }
 		}
 

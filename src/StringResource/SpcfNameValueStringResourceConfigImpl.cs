@@ -69,7 +69,7 @@ namespace Intuit.Spc.Foundations.PrimarySpecific.Config.StringResource
 				{
 					keys.MoveNext();
 					
-					string unexpandedKey = (String) keys.Current; 
+					string unexpandedKey = keys.Current;
 					string unexpandedValue = resourceMgr.GetString(unexpandedKey);
 					
 					// Both keys and values are expanded, so constants can be used in resource
